@@ -25,12 +25,10 @@ using Modlr.Logic.NoUI;
 using Eco.Modlr.ModelEditor.Logic;
 using Modlr.ModelEditor;
 using Eco.Windows.Forms;
-using Modlr.Properties;
 using ModlrExtendedModelLayer.ModelEditor.Logic;
 using Eco.Gui.Kernel;
 using System.ComponentModel.Design;
 using TurnkeyConnectStuffNS;
-using Modlr.Logic.Debug;
 using Modlr.ModelEditor.Tools;
 using Eco.Handles.Implementations;
 using Eco.Gui.Controls.Designers.Vocabulary;
@@ -1148,7 +1146,6 @@ namespace Gaffr
       // 
       this.propertyGrid1.CategoryForeColor = Color.FromArgb(64, 64, 64);
       this.propertyGrid1.CommandsForeColor = Color.FromArgb(64, 64, 64);
-      this.propertyGrid1.DisabledItemForeColor = Color.FromArgb(127, 64, 64, 64);
       this.propertyGrid1.Dock = DockStyle.Fill;
       this.propertyGrid1.Font = new Font("Segoe UI", 8.25F, FontStyle.Regular, GraphicsUnit.Point, 0);
       this.propertyGrid1.HelpForeColor = Color.FromArgb(64, 64, 64);

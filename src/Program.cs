@@ -10,7 +10,15 @@ namespace Gaffr
     {
       Form1.Args = args;
       Form1.PrecheckParams();
-      Application.Run(new Form1());
+      Form1 form = new Form1();
+      try
+      {
+        Application.Run(form);
+      }
+      catch (ObjectDisposedException) when (form.IsDisposed)
+      {
+        // Mono throws here when a maximised form closes during its Load, as Form1 does without its data types file.
+      }
     }
   }
 }

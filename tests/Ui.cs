@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Eco.Handles;
+using Eco.ModelLayer;
+using Gaffr;
+using Microsoft.Win32;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the main window as Program.Main does, drives its menu and answers the modal dialogs that it
+/// opens. The data types file is found through the install folder, since the test host's own folder
+/// lies elsewhere.
+/// </summary>
+public abstract class Ui : IDisposable
+{
+  protected Form1 Form;
+  protected readonly string Dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "gaffr-tests", Guid.NewGuid().ToString())).FullName;
+
+  protected static void SetInstallDir(string dir)
+  {
+    using (RegistryKey k = Registry.CurrentUser.CreateSubKey(@"Software\Eco"))
+      k.SetValue("InstallDir", dir);
+  }
+
+  protected List<string> Start(string[] args, params Action<Form>[] answers)
+  {
+    SetInstallDir(AppDomain.CurrentDomain.BaseDirectory);
+    Form1.Args = args;
+    Form1.PrecheckParams();
+    Form = new Form1();
+    return Answer(() => { Form.Show(); Application.DoEvents(); }, answers);
+  }
+
+  protected Form1 Started(params string[] args)
+  {
+    Start(args);
+    return Form;
+  }
+
+  /// <summary>Runs the action while answering, in order, the modal dialogs that it opens; returns their messages.</summary>
+  protected static List<string> Answer(Action action, params Action<Form>[] answers)
+  {
+    List<string> messages = new List<string>();
+    Timer timer = new Timer { Interval = 50 };
+    timer.Tick += (s, e) =>
+    {
+      Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
+      if (dialog == null || messages.Count == answers.Length || dialog.Tag as string == "answered")
+        return;
+      dialog.Tag = "answered";
+      FieldInfo text = dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+      messages.Add(text != null ? (string)text.GetValue(dialog) : dialog.Text);
+      answers[messages.Count - 1](dialog);
+    };
+    timer.Start();
+    try { action(); Application.DoEvents(); }
+    finally { timer.Dispose(); }
+    return messages;
+  }
+
+  protected static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => All(x).Prepend(x));
+
+  protected static Action<Form> Press(string button) =>
+    f => All(f).OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
+
+  /// <summary>Answers a file dialog with the path, or a text dialog with the text, then presses its first button of the names.</summary>
+  protected static Action<Form> Type(string text, string button = "OK") => f =>
+  {
+    All(f).First(c => c is TextBox || c is ComboBox && ((ComboBox)c).DropDownStyle != ComboBoxStyle.DropDownList).Text = text;
+    All(f).OfType<Button>().First(b => b.Text.Replace("&", "") == button || button == "OK" && (b.Text.Replace("&", "") == "Open" || b.Text.Replace("&", "") == "Save")).PerformClick();
+  };
+
+  protected ToolStripMenuItem Menu(params string[] path)
+  {
+    ToolStripItemCollection items = Form.Controls.OfType<MenuStrip>().First().Items;
+    ToolStripMenuItem item = null;
+    foreach (string text in path)
+    {
+      item = items.OfType<ToolStripMenuItem>().First(i => i.Text == text);
+      items = item.DropDownItems;
+    }
+    return item;
+  }
+
+  protected T Get<T>(object owner, string field) =>
+    (T)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+
+  protected EcoModelLayerSpace Space => Get<EcoModelLayerSpace>(Form, "_ems");
+
+  protected string TreeText()
+  {
+    Control tree = Get<Control>(Form, "modlrTree1");
+    TreeView grid = All(tree).OfType<TreeView>().First();
+    return string.Join(" ", grid.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>().Prepend(n)).Select(n => n.Text));
+  }
+
+  /// <summary>Writes a model file: one package with the named classes, each with an attribute, all on one diagram.</summary>
+  protected string ModelFile(string name, params string[] classes)
+  {
+    string file = Path.Combine(Dir, name);
+    File.WriteAllText(file, "<Model CloudGuid='' CloudName=''><Package Id='" + Guid.NewGuid() + "' Name='P'>"
+      + string.Concat(classes.Select((c, i) => "<Class Id='" + Id(c) + "' Name='" + c + "' Documentation=''><Attribute Id='" + Guid.NewGuid() + "' Name='" + c + "Attr' Type='String'/></Class>"))
+      + "<Diagram Id='" + Guid.NewGuid() + "' Name='D'>"
+      + string.Concat(classes.Select((c, i) => "<Place Class='" + Id(c) + "' X='" + (20 + 200 * i) + "' Y='20'/>"))
+      + "</Diagram></Package></Model>");
+    return file;
+  }
+
+  /// <summary>The same class name always has the same id, as a class does in two files of one model.</summary>
+  static Guid Id(string className) => new Guid(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(className)));
+
+  public void Dispose()
+  {
+    if (Form != null && !Form.IsDisposed)
+      Answer(Form.Close, Press("No"));
+    foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+      f.Close();
+    Form?.Dispose();
+    Application.DoEvents();
+  }
+}

@@ -37,11 +37,7 @@ public abstract class Ui : IDisposable
     return Answer(() => { Form.Show(); Application.DoEvents(); }, answers);
   }
 
-  protected Form1 Started(params string[] args)
-  {
-    Start(args);
-    return Form;
-  }
+  protected void Started(params string[] args) => Assert.Empty(Start(args));
 
   /// <summary>Runs the action while answering, in order, the modal dialogs that it opens; returns their messages.</summary>
   protected static List<string> Answer(Action action, params Action<Form>[] answers)
@@ -51,12 +47,16 @@ public abstract class Ui : IDisposable
     timer.Tick += (s, e) =>
     {
       Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
-      if (dialog == null || messages.Count == answers.Length || dialog.Tag as string == "answered")
+      if (dialog == null || dialog.Tag as string == "answered")
         return;
       dialog.Tag = "answered";
       FieldInfo text = dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
       messages.Add(text != null ? (string)text.GetValue(dialog) : dialog.Text);
-      answers[messages.Count - 1](dialog);
+      // A dialog beyond the answers is cancelled, so that the test fails on its messages rather than hangs.
+      if (messages.Count > answers.Length)
+        dialog.DialogResult = DialogResult.Cancel;
+      else
+        answers[messages.Count - 1](dialog);
     };
     timer.Start();
     try { action(); Application.DoEvents(); }
@@ -93,8 +93,10 @@ public abstract class Ui : IDisposable
 
   protected EcoModelLayerSpace Space => Get<EcoModelLayerSpace>(Form, "_ems");
 
+  /// <summary>The tree's nodes, once the application's idle time has shown the model's changes.</summary>
   protected string TreeText()
   {
+    Application.RaiseIdle(EventArgs.Empty);
     Control tree = Get<Control>(Form, "modlrTree1");
     TreeView grid = All(tree).OfType<TreeView>().First();
     return string.Join(" ", grid.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>().Prepend(n)).Select(n => n.Text));

@@ -59,7 +59,7 @@ public abstract class Ui : IDisposable
         answers[messages.Count - 1](dialog);
     };
     timer.Start();
-    try { action(); Application.DoEvents(); }
+    try { action(); Application.DoEvents(); Application.RaiseIdle(EventArgs.Empty); }
     finally { timer.Dispose(); }
     return messages;
   }

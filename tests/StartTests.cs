@@ -47,4 +47,11 @@ public class StartTests : Ui
     });
     Assert.Equal("About Gaffr", shown.Single());
   }
+
+  [Fact]
+  public void ReadsThePrototypingLoginFromTheFirstArgument()
+  {
+    Start(new[] { "appslot=a=b&user=u&pwd&x=y&pwd=p" }, Press("OK"));
+    Assert.Equal("a u p", Get<string>(Form, "_prototypingAppSlot") + " " + Get<string>(Form, "_prototypinguser") + " " + Get<string>(Form, "_prototypingpwd"));
+  }
 }

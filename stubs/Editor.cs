@@ -2,7 +2,6 @@
 // box with its name and attributes, and edits it. Written from what the designer calls.
 using System;
 using System.Drawing;
-using System.Drawing.Printing;
 using System.Linq;
 using System.Windows.Forms;
 using Eco.Gui.Kernel;
@@ -88,6 +87,7 @@ namespace Eco.Modlr.ModelEditor
     {
       _diagram = null;
       _overview.Visible = true;
+      _overview.BringToFront();
       RefreshView();
     }
 
@@ -191,12 +191,18 @@ namespace Eco.Modlr.ModelEditor
         ModelXml.Paste(Space, Space.PackageOf(_diagram), Place);
     }
 
+    /// <summary>The printer is a device that is not here: the diagram is drawn on a page that the preview shows.</summary>
     public void Print()
     {
-      using (PrintDocument doc = new PrintDocument())
-      using (PrintPreviewDialog preview = new PrintPreviewDialog { Document = doc })
+      using (Bitmap page = new Bitmap(827, 1169))
+      using (Form preview = new Form { Text = "Print preview", ClientSize = new Size(640, 720), AutoScroll = true })
       {
-        doc.PrintPage += (s, e) => Draw(e.Graphics);
+        using (Graphics g = Graphics.FromImage(page))
+        {
+          g.Clear(Color.White);
+          Draw(g);
+        }
+        preview.Controls.Add(new PictureBox { Image = page, SizeMode = PictureBoxSizeMode.AutoSize });
         preview.ShowDialog();
       }
     }

@@ -186,7 +186,8 @@ public class EditTests : Ui
   public void PrintShowsAPreview()
   {
     Started("-file", ModelFile("a.modlr", "A"));
-    Answer(Menu("File", "Print...").PerformClick, f => { Assert.IsType<PrintPreviewDialog>(f); f.Close(); });
+    var shown = Answer(Menu("File", "Print...").PerformClick, f => { Assert.NotNull(All(f).OfType<PictureBox>().Single().Image); f.Close(); });
+    Assert.Equal("Print preview", shown.Single());
   }
 
   [Fact]

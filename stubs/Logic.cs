@@ -11,7 +11,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using Eco.Collections;
 using Eco.Gui.Kernel;
-using Eco.Modlr.ModelEditor;
 using Eco.Modlr.ModelEditor.Logic;
 using Eco.ModelLayer;
 using Microsoft.Win32;

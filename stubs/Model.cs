@@ -15,7 +15,6 @@ using Eco.Services;
 namespace Eco.ObjectRepresentation
 {
   public interface IElement { object AsObject { get; } }
-  public interface IObject : IElement { }
 }
 
 namespace Eco.Services
@@ -117,7 +116,7 @@ namespace Eco.ModelLayer
   public interface INewPackageGrabber { }
 
   /// <summary>A model: packages that hold classes and diagrams. Every change goes through Record.</summary>
-  public class EcoModelLayerSpace : Eco.Handles.DefaultEcoSpace, IObject
+  public class EcoModelLayerSpace : Eco.Handles.DefaultEcoSpace, IElement
   {
     public EcoModelLayerSpace(TypeDictionary types) { Types = types; }
     public TypeDictionary Types { get; }
@@ -189,7 +188,7 @@ namespace Eco.ModelLayer
       Packages.FirstOrDefault(p => p.Classes.Contains(element) || p.Diagrams.Contains(element) || p == element);
   }
 
-  public abstract class ModelElement : IObject
+  public abstract class ModelElement : IElement
   {
     string _name;
     protected ModelElement(EcoModelLayerSpace space, string name) { Space = space; _name = name; }

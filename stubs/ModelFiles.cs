@@ -17,9 +17,9 @@ namespace Modlr.Logic.NoUI
   /// <summary>Writes a model to its XML form and reads it back into a space.</summary>
   public static class ModelXml
   {
-    public static XElement Write(EcoModelLayerSpace space, IEnumerable<Package> packages) =>
+    public static XElement Write(EcoModelLayerSpace space) =>
       new XElement("Model", new XAttribute("CloudGuid", space.CloudGuid), new XAttribute("CloudName", space.CloudName),
-        packages.Select(p => new XElement("Package", Head(p),
+        space.Packages.Select(p => new XElement("Package", Head(p),
           p.Classes.Select(WriteClass),
           p.Diagrams.Select(d => new XElement("Diagram", Head(d),
             d.Places.Select(pl => new XElement("Place", new XAttribute("Class", pl.Class.Id),
@@ -124,7 +124,7 @@ namespace Modlr.Logic.NoUI
     {
       try
       {
-        ModlrFileChecksumBase.WriteIfChanged(file, Write(space, space.Packages).ToString());
+        ModlrFileChecksumBase.WriteIfChanged(file, Write(space).ToString());
       }
       catch
       {

@@ -4,10 +4,10 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using Eco.Handles;
 using Eco.ModelLayer;
 using Gaffr;
 using Microsoft.Win32;
+using Modlr.Logic;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -69,11 +69,11 @@ public abstract class Ui : IDisposable
   protected static Action<Form> Press(string button) =>
     f => All(f).OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
 
-  /// <summary>Answers a file dialog with the path, or a text dialog with the text, then presses its first button of the names.</summary>
-  protected static Action<Form> Type(string text, string button = "OK") => f =>
+  /// <summary>Answers a file dialog with the path, or a text dialog with the text.</summary>
+  protected static Action<Form> Type(string text) => f =>
   {
     All(f).First(c => c is TextBox || c is ComboBox && ((ComboBox)c).DropDownStyle != ComboBoxStyle.DropDownList).Text = text;
-    All(f).OfType<Button>().First(b => b.Text.Replace("&", "") == button || button == "OK" && (b.Text.Replace("&", "") == "Open" || b.Text.Replace("&", "") == "Save")).PerformClick();
+    All(f).OfType<Button>().First(b => new[] { "OK", "Open", "Save" }.Contains(b.Text.Replace("&", ""))).PerformClick();
   };
 
   protected ToolStripMenuItem Menu(params string[] path)
@@ -125,5 +125,9 @@ public abstract class Ui : IDisposable
       f.Close();
     Form?.Dispose();
     Application.DoEvents();
+    // Each window hooks the framework's static events, as it does once in a process of its own: unhook them.
+    foreach (Type t in new[] { typeof(ModlrLogic), typeof(HandleNewVersionDetection) })
+      foreach (FieldInfo f in t.GetFields(BindingFlags.NonPublic | BindingFlags.Static).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
+        f.SetValue(null, null);
   }
 }

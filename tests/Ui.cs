@@ -28,8 +28,23 @@ public abstract class Ui : IDisposable
       k.SetValue("InstallDir", dir);
   }
 
+  static bool _answering;
+  Timer _guard;
+  readonly List<string> _unexpected = new List<string>();
+
   protected List<string> Start(string[] args, params Action<Form>[] answers)
   {
+    // A dialog that no answer expects is cancelled and fails the test, rather than hanging it.
+    _guard = new Timer { Interval = 500 };
+    _guard.Tick += (s, e) =>
+    {
+      foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && !_answering).ToList())
+      {
+        _unexpected.Add(f.Text);
+        f.DialogResult = DialogResult.Cancel;
+      }
+    };
+    _guard.Start();
     SetInstallDir(AppDomain.CurrentDomain.BaseDirectory);
     Form1.Args = args;
     Form1.PrecheckParams();
@@ -59,8 +74,9 @@ public abstract class Ui : IDisposable
         answers[messages.Count - 1](dialog);
     };
     timer.Start();
+    _answering = true;
     try { action(); Application.DoEvents(); Application.RaiseIdle(EventArgs.Empty); }
-    finally { timer.Dispose(); }
+    finally { timer.Dispose(); _answering = false; }
     return messages;
   }
 
@@ -129,5 +145,7 @@ public abstract class Ui : IDisposable
     foreach (Type t in new[] { typeof(ModlrLogic), typeof(HandleNewVersionDetection) })
       foreach (FieldInfo f in t.GetFields(BindingFlags.NonPublic | BindingFlags.Static).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
         f.SetValue(null, null);
+    _guard?.Dispose();
+    Assert.Empty(_unexpected);
   }
 }

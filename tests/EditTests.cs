@@ -26,7 +26,7 @@ public class EditTests : Ui
     Mouse("Up", x, y);
   }
 
-  void SelectNode(string text) => Grid.SelectedNode = Grid.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>().Prepend(n)).First(n => n.Text == text);
+  void SelectNode(string text) => Grid.SelectedNode = Nodes(Grid).First(n => n.Text == text);
 
   [Fact]
   public void SelectingInTheDiagramOrTheTreeFillsThePropertyGrid()
@@ -206,7 +206,7 @@ public class EditTests : Ui
   {
     Started("-spans", "-file", ModelFile("a.modlr", "A"));
     TreeView classes = All(Window("View model editor")).OfType<TreeView>().Single();
-    Assert.Equal("A AAttr : String", string.Join(" ", classes.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>().Prepend(n)).Select(n => n.Text)));
+    Assert.Equal("A AAttr : String", string.Join(" ", Nodes(classes).Select(n => n.Text)));
   }
 
   [Fact]

@@ -115,8 +115,11 @@ public abstract class Ui : IDisposable
     Application.RaiseIdle(EventArgs.Empty);
     Control tree = Get<Control>(Form, "modlrTree1");
     TreeView grid = All(tree).OfType<TreeView>().First();
-    return string.Join(" ", grid.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>().Prepend(n)).Select(n => n.Text));
+    return string.Join(" ", Nodes(grid).Select(n => n.Text));
   }
+
+  /// <summary>A tree's nodes and their children, in order.</summary>
+  protected static IEnumerable<TreeNode> Nodes(TreeView tree) => tree.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>().Prepend(n));
 
   /// <summary>Writes a model file: one package with the named classes, each with an attribute, all on one diagram.</summary>
   protected string ModelFile(string name, params string[] classes)

@@ -481,7 +481,7 @@ namespace Gaffr
     }
 
     /// <summary>
-    /// Returns false when a save is still running or the user cancels. Yes starts a save that may
+    /// Returns false when a save is still running or the user cancels, here or in Save As. Yes starts a save that may
     /// still be pending on return, and No discards the changes.
     /// </summary>
     private bool CheckAskSaveGoOn()
@@ -500,6 +500,8 @@ namespace Gaffr
         if (dr == DialogResult.Yes)
         {
           Save();
+          if (_file == UnsavedFile)
+            return false;
         }
       }
 
@@ -550,10 +552,11 @@ namespace Gaffr
         Filters.Add("*.ecopkg");
       }
 
-      // Old watchers are unhooked so a previously opened directory stops triggering reloads.
+      // Old watchers are unhooked and disposed so a previously opened directory stops triggering reloads.
       foreach (var item in watchers)
       {
           item.Changed-= w_Changed;
+          item.Dispose();
       }
       watchers.Clear();
       foreach (var fli in Filters)
@@ -639,6 +642,7 @@ namespace Gaffr
       }
       catch (Exception e)
       {
+        _file = UnsavedFile;
         MessageBox.Show(e.Message);
       }
       finally
@@ -713,6 +717,7 @@ namespace Gaffr
         }
         catch (Exception ex)
         {
+          _savequeue = 0;
           if (ex is UnauthorizedAccessException)
           {
             MessageBox.Show(ex.Message + "\r\nIs the file write protected?", "Warning Not able to save");

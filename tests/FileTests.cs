@@ -54,10 +54,13 @@ public class FileTests : Ui
   public void SaveOfANewModelAsksForAName()
   {
     Started();
+    Space.Packages[0].Name = "Changed";
+    Assert.Equal(2, Answer(Menu("File", "New").PerformClick, Press("Yes"), Press("Cancel")).Count);
+    Assert.Equal("Diagrams Diagram1 Changed", TreeText());
     string b = Path.Combine(Dir, "b.modlr");
     Answer(Menu("File", "Save").PerformClick, Type(b));
     Assert.Equal("MDriven Designer - " + b, Form.Text);
-    Assert.Contains("Package1", File.ReadAllText(b));
+    Assert.Contains("Changed", File.ReadAllText(b));
   }
 
   [Fact]
@@ -154,6 +157,8 @@ public class FileTests : Ui
     File.WriteAllText(Path.Combine(Dir, "x.modlr"), "<Other/>");
     var shown = Answer(Menu("File", "Open...").PerformClick, Type(Path.Combine(Dir, "x.modlr")), Press("OK"));
     Assert.Equal("This is not a model: its root element is Other, not Model.", shown[1]);
+    Answer(Menu("File", "Save").PerformClick, Press("Cancel"));
+    Assert.Equal("<Other/>", File.ReadAllText(Path.Combine(Dir, "x.modlr")));
   }
 
   [Fact]

@@ -481,8 +481,9 @@ namespace Gaffr
     }
 
     /// <summary>
-    /// Returns false when a save is still running or the user cancels, here or in Save As. Yes starts a save that may
+    /// Returns false when a save is still running or the user cancels. Yes starts a save that may
     /// still be pending on return, and No discards the changes.
+    /// Cancelling the Save As that Yes opens counts as a cancel.
     /// </summary>
     private bool CheckAskSaveGoOn()
     {

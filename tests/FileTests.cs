@@ -154,11 +154,12 @@ public class FileTests : Ui
   public void AFileThatIsNotAModelGivesAMessage()
   {
     Started();
-    File.WriteAllText(Path.Combine(Dir, "x.modlr"), "<Other/>");
-    var shown = Answer(Menu("File", "Open...").PerformClick, Type(Path.Combine(Dir, "x.modlr")), Press("OK"));
+    string x = Path.Combine(Dir, "x.modlr");
+    File.WriteAllText(x, "<Other/>");
+    var shown = Answer(Menu("File", "Open...").PerformClick, Type(x), Press("OK"));
     Assert.Equal("This is not a model: its root element is Other, not Model.", shown[1]);
     Answer(Menu("File", "Save").PerformClick, Press("Cancel"));
-    Assert.Equal("<Other/>", File.ReadAllText(Path.Combine(Dir, "x.modlr")));
+    Assert.Equal("<Other/>", File.ReadAllText(x));
   }
 
   [Fact]

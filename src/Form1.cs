@@ -912,7 +912,7 @@ namespace Gaffr
 
     }
 
-    private void toolStripMenuItem4_Click(object sender, EventArgs e)
+    private void printToolStripMenuItem_Click(object sender, EventArgs e)
     {
       _modelEditor.Print();
     }
@@ -1081,7 +1081,7 @@ namespace Gaffr
       this.openMergeAddModlrToolStripMenuItem = new ToolStripMenuItem();
       this.showCurrentModelDirectoryToolStripMenuItem = new ToolStripMenuItem();
       this.toolStripSeparator6 = new ToolStripSeparator();
-      this.toolStripMenuItem1 = new ToolStripMenuItem();
+      this.pluginsToolStripMenuItem = new ToolStripMenuItem();
       this.openNewMetaModelForPluginsToolStripMenuItem = new ToolStripMenuItem();
       this.showPluginDirectoryToolStripMenuItem = new ToolStripMenuItem();
       this.reloadPluginsFromDiskToolStripMenuItem = new ToolStripMenuItem();
@@ -1089,15 +1089,15 @@ namespace Gaffr
       this.saveToolStripMenuItem = new ToolStripMenuItem();
       this.saveAsToolStripMenuItem = new ToolStripMenuItem();
       this.toolStripSeparator2 = new ToolStripSeparator();
-      this.toolStripMenuItem4 = new ToolStripMenuItem();
-      this.toolStripMenuItem2 = new ToolStripSeparator();
+      this.printToolStripMenuItem = new ToolStripMenuItem();
+      this.toolStripSeparator7 = new ToolStripSeparator();
       this.miRecentFiles = new ToolStripMenuItem();
       this.toolStripSeparator3 = new ToolStripSeparator();
       this.exitToolStripMenuItem = new ToolStripMenuItem();
       this.editToolStripMenuItem = new ToolStripMenuItem();
       this.undoToolStripMenuItem = new ToolStripMenuItem();
       this.redoToolStripMenuItem = new ToolStripMenuItem();
-      this.toolStripMenuItem3 = new ToolStripSeparator();
+      this.toolStripSeparator8 = new ToolStripSeparator();
       this.cutToolStripMenuItem = new ToolStripMenuItem();
       this.copyToolStripMenuItem = new ToolStripMenuItem();
       this.pasteToolStripMenuItem = new ToolStripMenuItem();
@@ -1184,14 +1184,14 @@ namespace Gaffr
         this.openMergeAddModlrToolStripMenuItem,
         this.showCurrentModelDirectoryToolStripMenuItem,
         this.toolStripSeparator6,
-        this.toolStripMenuItem1,
+        this.pluginsToolStripMenuItem,
         this.toolStripSeparator5,
         this.saveToolStripMenuItem,
         this.saveAsToolStripMenuItem,
         this.saveAsForMergenewIdsToolStripMenuItem,
         this.toolStripSeparator2,
-        this.toolStripMenuItem4,
-        this.toolStripMenuItem2,
+        this.printToolStripMenuItem,
+        this.toolStripSeparator7,
         this.miRecentFiles,
         this.toolStripSeparator3,
         this.exitToolStripMenuItem});
@@ -1232,15 +1232,15 @@ namespace Gaffr
       this.toolStripSeparator6.Name = "toolStripSeparator6";
       this.toolStripSeparator6.Size = new Size(228, 6);
       // 
-      // toolStripMenuItem1
+      // pluginsToolStripMenuItem
       // 
-      this.toolStripMenuItem1.DropDownItems.AddRange(new ToolStripItem[] {
+      this.pluginsToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
         this.openNewMetaModelForPluginsToolStripMenuItem,
         this.showPluginDirectoryToolStripMenuItem,
         this.reloadPluginsFromDiskToolStripMenuItem});
-      this.toolStripMenuItem1.Name = "toolStripMenuItem1";
-      this.toolStripMenuItem1.Size = new Size(231, 22);
-      this.toolStripMenuItem1.Text = "Plugins";
+      this.pluginsToolStripMenuItem.Name = "pluginsToolStripMenuItem";
+      this.pluginsToolStripMenuItem.Size = new Size(231, 22);
+      this.pluginsToolStripMenuItem.Text = "Plugins";
       // 
       // openNewMetaModelForPluginsToolStripMenuItem
       // 
@@ -1288,17 +1288,17 @@ namespace Gaffr
       this.toolStripSeparator2.Name = "toolStripSeparator2";
       this.toolStripSeparator2.Size = new Size(228, 6);
       // 
-      // toolStripMenuItem4
+      // printToolStripMenuItem
       // 
-      this.toolStripMenuItem4.Name = "toolStripMenuItem4";
-      this.toolStripMenuItem4.Size = new Size(231, 22);
-      this.toolStripMenuItem4.Text = "Print...";
-      this.toolStripMenuItem4.Click += new EventHandler(this.toolStripMenuItem4_Click);
+      this.printToolStripMenuItem.Name = "printToolStripMenuItem";
+      this.printToolStripMenuItem.Size = new Size(231, 22);
+      this.printToolStripMenuItem.Text = "Print...";
+      this.printToolStripMenuItem.Click += new EventHandler(this.printToolStripMenuItem_Click);
       // 
-      // toolStripMenuItem2
+      // toolStripSeparator7
       // 
-      this.toolStripMenuItem2.Name = "toolStripMenuItem2";
-      this.toolStripMenuItem2.Size = new Size(228, 6);
+      this.toolStripSeparator7.Name = "toolStripSeparator7";
+      this.toolStripSeparator7.Size = new Size(228, 6);
       // 
       // miRecentFiles
       // 
@@ -1323,7 +1323,7 @@ namespace Gaffr
       this.editToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
         this.undoToolStripMenuItem,
         this.redoToolStripMenuItem,
-        this.toolStripMenuItem3,
+        this.toolStripSeparator8,
         this.cutToolStripMenuItem,
         this.copyToolStripMenuItem,
         this.pasteToolStripMenuItem,
@@ -1351,10 +1351,10 @@ namespace Gaffr
       this.redoToolStripMenuItem.Text = "Redo";
       this.redoToolStripMenuItem.Click += new EventHandler(this.redoToolStripMenuItem_Click);
       // 
-      // toolStripMenuItem3
+      // toolStripSeparator8
       // 
-      this.toolStripMenuItem3.Name = "toolStripMenuItem3";
-      this.toolStripMenuItem3.Size = new Size(175, 6);
+      this.toolStripSeparator8.Name = "toolStripSeparator8";
+      this.toolStripSeparator8.Size = new Size(175, 6);
       // 
       // cutToolStripMenuItem
       // 
@@ -1523,21 +1523,21 @@ namespace Gaffr
     private ToolStripSeparator toolStripSeparator6;
     private ToolStripMenuItem saveToolStripMenuItem;
     private ToolStripMenuItem saveAsToolStripMenuItem;
-    private ToolStripSeparator toolStripMenuItem2;
+    private ToolStripSeparator toolStripSeparator7;
     private ToolStripMenuItem exitToolStripMenuItem;
     private ToolStripMenuItem helpToolStripMenuItem;
     private ToolStripMenuItem aboutGaffrToolStripMenuItem;
     private ToolStripMenuItem editToolStripMenuItem;
     private ToolStripMenuItem undoToolStripMenuItem;
     private ToolStripMenuItem redoToolStripMenuItem;
-    private ToolStripSeparator toolStripMenuItem3;
+    private ToolStripSeparator toolStripSeparator8;
     private ToolStripMenuItem cutToolStripMenuItem;
     private ToolStripMenuItem copyToolStripMenuItem;
     private ToolStripMenuItem pasteToolStripMenuItem;
     private ToolStripMenuItem deleteToolStripMenuItem;
     private ToolStripSeparator toolStripSeparator1;
     private ToolStripSeparator toolStripSeparator2;
-    private ToolStripMenuItem toolStripMenuItem4;
+    private ToolStripMenuItem printToolStripMenuItem;
     private ToolStripMenuItem checkForUpdatesToolStripMenuItem;
     private ToolStripMenuItem enterLicenseToolStripMenuItem;
     private StatusStrip statusStrip1;
@@ -1551,7 +1551,7 @@ namespace Gaffr
     private ToolStripMenuItem findToolStripMenuItem;
     private ToolStripSeparator toolStripSeparator4;
     private ToolStripSeparator toolStripSeparator5;
-    private ToolStripMenuItem toolStripMenuItem1;
+    private ToolStripMenuItem pluginsToolStripMenuItem;
     private ToolStripMenuItem openNewMetaModelForPluginsToolStripMenuItem;
     private ToolStripMenuItem showPluginDirectoryToolStripMenuItem;
     private ToolStripMenuItem reloadPluginsFromDiskToolStripMenuItem;

@@ -317,10 +317,10 @@ namespace Gaffr
       }
     }
 
-    private void UpdateHeaderInfo(string @file)
+    private void UpdateHeaderInfo(string file)
     {
-      this.Text = "MDriven Designer - " + @file;
-      UpdateRememberedFilesMenu(@file);
+      this.Text = "MDriven Designer - " + file;
+      UpdateRememberedFilesMenu(file);
     }
 
     const string Key = @"Software\RalleVex\Gaffr\7.2";
@@ -331,13 +331,13 @@ namespace Gaffr
     /// [C,A,B,D,E], and opening F gives [F,A,B,C,D] with E dropped. An empty name only rebuilds the
     /// menu.
     /// </summary>
-    private void UpdateRememberedFilesMenu(string @file)
+    private void UpdateRememberedFilesMenu(string file)
     {
       // The bundled sample model is never remembered.
-      if (@file != null && @file.Contains("SampleModleForAssociations"))
+      if (file != null && file.Contains("SampleModleForAssociations"))
         return;
 
-      if (@file == UnsavedFile)
+      if (file == UnsavedFile)
         return;
 
       using (RegistryKey k = Registry.CurrentUser.CreateSubKey(Key))
@@ -352,12 +352,12 @@ namespace Gaffr
               files.Add(fileitem);
           }
 
-          if (!String.IsNullOrEmpty(@file))
+          if (!String.IsNullOrEmpty(file))
           {
-            int pos = files.IndexOf(@file);
+            int pos = files.IndexOf(file);
             if (pos != -1)
               files.RemoveAt(pos);
-            files.Insert(0, @file);
+            files.Insert(0, file);
           }
           miRecentFiles.DropDownItems.Clear();
           for (int i = 0; i < Math.Min(5, files.Count); i++)

@@ -27,7 +27,6 @@ using Modlr.ModelEditor;
 using Eco.Windows.Forms;
 using ModlrExtendedModelLayer.ModelEditor.Logic;
 using Eco.Gui.Kernel;
-using System.ComponentModel.Design;
 using TurnkeyConnectStuffNS;
 using Modlr.ModelEditor.Tools;
 using Eco.Handles.Implementations;
@@ -159,7 +158,7 @@ namespace Gaffr
       {
         ModlrLogic.InstallDataTypesPath(datatypesfilepath);
         var td = ModlrLogic.GetTypeDictionaryFreshFromFile();
-        _ems = new ModlrExtendedModelLayer.EcoModelLayerSpace_WithDiagrams(td, (INewPackageGrabber)null, (ITypeResolutionService)null);
+        _ems = new ModlrExtendedModelLayer.EcoModelLayerSpace_WithDiagrams(td, null, null);
         _ems.Active = true;
         GA.Singleton.InstallEcoSpace(_ems);
         GA.Singleton.InstallSaveAction(() =>
@@ -456,7 +455,7 @@ namespace Gaffr
     /// </summary>
     private void NewBlankModel(bool addAPackageAndDiag)
     {
-      ((DefaultEcoSpace)_ems).AllowDeactivateDirty = true;
+      _ems.AllowDeactivateDirty = true;
       DisplayQueue.DisplayAll();
       modlrTree1.SetEcoSpace(null);
       _modelEditor.SetEcoSpace(null);
@@ -468,7 +467,7 @@ namespace Gaffr
       DisplayQueue.DisplayAll();
 
       _ems.Active = false;
-      _ems = ModlrLogic.CreateNewEmptyModel(addAPackageAndDiag, (ITypeResolutionService)null);
+      _ems = ModlrLogic.CreateNewEmptyModel(addAPackageAndDiag, null);
       modlrTree1.SetEcoSpace(_ems);
       _modelEditor.SetEcoSpace(_ems);
 

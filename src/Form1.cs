@@ -645,10 +645,6 @@ namespace Gaffr
         _file = UnsavedFile;
         MessageBox.Show(e.Message);
       }
-      finally
-      {
-
-      }
     }
 
     private void saveToolStripMenuItem_Click(object sender, EventArgs e)
